@@ -1,0 +1,6 @@
+namespace SpotBar.Core.Models;
+
+public enum AssetClass
+{
+    Metals,
+}

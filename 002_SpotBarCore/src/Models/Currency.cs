@@ -1,0 +1,10 @@
+namespace SpotBar.Core.Models;
+
+public enum Currency
+{
+    USD,
+    INR,
+    EUR,
+    GBP,
+    AED,
+}

@@ -1,0 +1,9 @@
+namespace SpotBar.Core.Models;
+
+public enum DisplayMode
+{
+    PriceOnly,
+    PriceAndDelta,
+    VaultValue,
+    VaultValueAndDelta,
+}

@@ -1,0 +1,4 @@
+namespace SpotBar.Core.Models;
+
+/// <summary>One sparkline sample.</summary>
+public sealed record PricePoint(DateTimeOffset Timestamp, decimal Value, MetalUnit Unit);
