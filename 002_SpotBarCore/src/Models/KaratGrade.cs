@@ -8,3 +8,9 @@ public enum KaratGrade
     K22 = 22,
     K24 = 24,
 }
+
+public static class KaratGradeExtensions
+{
+    /// <summary>Fine-gold fraction of the karat; 24K is pure.</summary>
+    public static decimal Purity(this KaratGrade k) => (int)k / 24m;
+}
