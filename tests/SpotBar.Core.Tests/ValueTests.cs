@@ -51,4 +51,20 @@ public class ValueTests
         Assert.Equal(0.005m, Tick(100.005m, 100m).ChangePercent);
         Assert.Null(Tick(100.005m, 100m).SignificantChangePercent);
     }
+
+    [Fact]
+    public void TrayReadoutFollowsTheDisplayMode()
+    {
+        var tick = new PriceTick(MetalSeries.Gold, 2020m, MetalUnit.TroyOunce, Currency.USD, At, 2000m);
+        var vault = new VaultEntry(2m, MetalUnit.TroyOunce, KaratGrade.K24);
+        string Text(DisplayMode mode, PriceTick? t) =>
+            TrayReadout.Text(new SettingsSnapshot(MetalSeries.Gold, Currency.USD, mode, 60, false), t, vault);
+
+        Assert.Equal("$2,020", Text(DisplayMode.PriceOnly, tick));
+        Assert.Equal("$2,020 ▲ 1.00%", Text(DisplayMode.PriceAndDelta, tick));
+        Assert.Equal("$4,040", Text(DisplayMode.VaultValue, tick));
+        Assert.Equal("$3,960 ▼ 1.00%", Text(DisplayMode.VaultValueAndDelta, tick with { Value = 1980m }));
+        Assert.Equal("$2,020", Text(DisplayMode.PriceAndDelta, tick with { PrevClose = null }));
+        Assert.Equal("—", Text(DisplayMode.PriceOnly, null));
+    }
 }

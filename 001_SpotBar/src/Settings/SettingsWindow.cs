@@ -151,7 +151,7 @@ public partial class SettingsWindow : Window
         // Currency picker
         var snap2 = ReadRawSnapshot();
         var currencyCombo = MakeCombo(
-            new[] { Currency.Usd, Currency.Usdt, Currency.Cny, Currency.Mxn, Currency.Eur }.Select(c =>
+            new[] { Currency.USD, Currency.INR, Currency.EUR, Currency.GBP, Currency.AED }.Select(c =>
                 ($"{c.Symbol()} {c.DisplayName()} ({c.Code()})", (object)c)),
             currentValue: snap2.DisplayCurrency,
             isEnabled: pro);
@@ -170,10 +170,10 @@ public partial class SettingsWindow : Window
         var snap3 = ReadRawSnapshot();
         DisplayMode[] all =
         {
-            DisplayMode.Spot,
-            DisplayMode.Pill,
-            DisplayMode.VaultPrice,
-            DisplayMode.VaultSpread,
+            DisplayMode.PriceOnly,
+            DisplayMode.PriceAndDelta,
+            DisplayMode.VaultValue,
+            DisplayMode.VaultValueAndDelta,
         };
         foreach (var mode in all)
         {
