@@ -1,4 +1,5 @@
 using System.Windows;
+using SpotBar.Chart;
 using SpotBar.Core.Formatting;
 using SpotBar.Core.Licensing;
 using SpotBar.Core.Networking;
@@ -40,7 +41,7 @@ public partial class App : Application
             _settings,
             _license,
             onSelectPrimary: metal => _settings.SetPrimaryMetal(metal),
-            onOpenChart: _ => { },
+            onOpenChart: metal => new ChartWindow(_client, _pricing, _settings, _license, metal).Show(),
             onOpenSettings: () => new SettingsWindow(_settings, _license).Show(),
             onOpenVault: () => { },
             onQuit: Quit);

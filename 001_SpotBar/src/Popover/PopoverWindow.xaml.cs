@@ -21,11 +21,11 @@ public partial class PopoverWindow : Window
     private static readonly Uri UpgradeUrl = new("https://store.example/buy");
 
     private static readonly Color AccentBg = WinColor.FromArgb(0x33, 0x3F, 0x83, 0xF8);
-    private static readonly SolidColorBrush PrimaryFg = new(WinColor.FromRgb(0xF2, 0xF2, 0xF2));
-    private static readonly SolidColorBrush SecondaryFg = new(WinColor.FromRgb(0x9A, 0x9A, 0x9A));
+    internal static readonly SolidColorBrush PrimaryFg = new(WinColor.FromRgb(0xF2, 0xF2, 0xF2));
+    internal static readonly SolidColorBrush SecondaryFg = new(WinColor.FromRgb(0x9A, 0x9A, 0x9A));
     private static readonly SolidColorBrush DividerBg = new(WinColor.FromRgb(0x2A, 0x2A, 0x2A));
-    private static readonly SolidColorBrush UpBrush = new(WinColor.FromRgb(0x4C, 0xC2, 0x6F));
-    private static readonly SolidColorBrush DownBrush = new(WinColor.FromRgb(0xE5, 0x53, 0x53));
+    internal static readonly SolidColorBrush UpBrush = new(WinColor.FromRgb(0x4C, 0xC2, 0x6F));
+    internal static readonly SolidColorBrush DownBrush = new(WinColor.FromRgb(0xE5, 0x53, 0x53));
     private static readonly SolidColorBrush UpgradeBg = new(WinColor.FromArgb(0x22, 0x3F, 0x83, 0xF8));
 
     private readonly MetalPricingService _pricing;
