@@ -8,6 +8,7 @@ using SpotBar.Core.Settings;
 using SpotBar.Core.Vault;
 using SpotBar.Popover;
 using SpotBar.Settings;
+using SpotBar.Vault;
 using Forms = System.Windows.Forms;
 
 namespace SpotBar;
@@ -43,7 +44,7 @@ public partial class App : Application
             onSelectPrimary: metal => _settings.SetPrimaryMetal(metal),
             onOpenChart: metal => new ChartWindow(_client, _pricing, _settings, _license, metal).Show(),
             onOpenSettings: () => new SettingsWindow(_settings, _license).Show(),
-            onOpenVault: () => { },
+            onOpenVault: () => new VaultWindow(_vault, _pricing, _settings, _license).Show(),
             onQuit: Quit);
 
         _tray = new Forms.NotifyIcon { Icon = System.Drawing.SystemIcons.Application, Visible = true };

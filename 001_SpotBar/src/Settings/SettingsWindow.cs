@@ -22,7 +22,7 @@ public partial class SettingsWindow : Window
 
     private static readonly SolidColorBrush SecondaryFg = new(Color.FromRgb(0x9a, 0x9a, 0x9a));
     private static readonly SolidColorBrush AccentFg = new(Color.FromRgb(0x3f, 0x83, 0xf8));
-    private static readonly SolidColorBrush ErrorFg = new(Color.FromRgb(0xe5, 0x53, 0x53));
+    internal static readonly SolidColorBrush ErrorFg = new(Color.FromRgb(0xe5, 0x53, 0x53));
     private static readonly SolidColorBrush OkFg = new(Color.FromRgb(0x4c, 0xc2, 0x6f));
     private static readonly SolidColorBrush PanelBg = new(Color.FromRgb(0x26, 0x26, 0x26));
     private static readonly SolidColorBrush BorderBg = new(Color.FromRgb(0x3a, 0x3a, 0x3a));
@@ -218,7 +218,7 @@ public partial class SettingsWindow : Window
     /// Tag = second element — the object carries through SelectionChanged so
     /// the caller can pattern-match without parsing display text.
     /// </summary>
-    private ComboBox MakeCombo<T>(IEnumerable<(string Title, object Tag)> entries, T currentValue, bool isEnabled)
+    internal static ComboBox MakeCombo<T>(IEnumerable<(string Title, object Tag)> entries, T currentValue, bool isEnabled)
     {
         var combo = new ComboBox { Margin = new Thickness(8, 4, 8, 4), Padding = new Thickness(8, 4, 8, 4), IsEnabled = isEnabled };
         foreach (var entry in entries)
@@ -542,7 +542,7 @@ public partial class SettingsWindow : Window
     /// Standardised section panel: rounded border with a small title row
     /// plus arbitrary content children underneath.
     /// </summary>
-    private static FrameworkElement SectionPanel(string title, params FrameworkElement[] children)
+    internal static FrameworkElement SectionPanel(string title, params FrameworkElement[] children)
     {
         var border = new Border
         {
