@@ -498,7 +498,7 @@ public partial class PopoverWindow : Window
 
     private static (string text, WinColor color) StatusFromLastUpdate(DateTimeOffset? lastUpdate)
     {
-        if (lastUpdate is null) return ("—", WinColor.FromRgb(154, 154, 154));
+        if (lastUpdate is null) return ("—", SecondaryFg.Color);
         // America/New_York is the IANA id; FindSystemTimeZoneById accepts IANA on
         // .NET 6+/.NET 8 (which is what SpotBar.Windows targets).
         var ny = TimeZoneInfo.FindSystemTimeZoneById("America/New_York");
@@ -513,8 +513,8 @@ public partial class PopoverWindow : Window
         };
         // The status reflects the clock alone, not how old lastUpdate is, so stale data during
         // trading hours still reads "Live".
-        return isWeekend ? ("Markets closed", WinColor.FromRgb(154, 154, 154))
-                         : ("Live", WinColor.FromRgb(76, 194, 111));
+        return isWeekend ? ("Markets closed", SecondaryFg.Color)
+                         : ("Live", UpBrush.Color);
     }
 
     private static void OpenUrl(Uri url)
