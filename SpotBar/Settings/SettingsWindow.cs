@@ -120,9 +120,6 @@ public partial class SettingsWindow : Window
 
     private FrameworkElement BuildDisplayTab()
     {
-        // Reads the settings filtered through the current licence state; the returned snapshot is
-        // not used, and the pickers below read through ReadRawSnapshot instead.
-        _settings.Snapshot(_license.IsPro);
         bool pro = _license.IsPro;
 
         var panel = new StackPanel { Margin = new Thickness(8, 16, 8, 8) };
@@ -149,11 +146,10 @@ public partial class SettingsWindow : Window
         panel.Children.Add(SectionPanel("Display metal", metalCombo, ProGateFooter(!pro, "Free version: Gold only.")));
 
         // Currency picker
-        var snap2 = ReadRawSnapshot();
         var currencyCombo = MakeCombo(
             new[] { Currency.USD, Currency.INR, Currency.EUR, Currency.GBP, Currency.AED }.Select(c =>
                 ($"{c.Symbol()} {c.DisplayName()} ({c.Code()})", (object)c)),
-            currentValue: snap2.DisplayCurrency,
+            currentValue: snap.DisplayCurrency,
             isEnabled: pro);
         currencyCombo.SelectionChanged += (_, _) =>
         {
@@ -167,7 +163,6 @@ public partial class SettingsWindow : Window
 
         // Display mode radios
         var modePanel = new StackPanel { Margin = new Thickness(0, 4, 0, 0) };
-        var snap3 = ReadRawSnapshot();
         DisplayMode[] all =
         {
             DisplayMode.PriceOnly,
@@ -186,7 +181,7 @@ public partial class SettingsWindow : Window
             {
                 Content = label,
                 GroupName = "DisplayMode",
-                IsChecked = mode == snap3.DisplayMode,
+                IsChecked = mode == snap.DisplayMode,
                 IsEnabled = !locked,
                 Foreground = locked ? SecondaryFg : Brushes.White,
                 Margin = new Thickness(8, 4, 8, 4),
